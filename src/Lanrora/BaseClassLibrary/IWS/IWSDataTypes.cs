@@ -1,0 +1,8 @@
+namespace Lanrora.BaseClassLibrary.IWS
+{
+    public class IWSDataTypes
+    {
+        public string ServerUrl { get; set; }
+        public string HubName { get; set; }
+    }
+}

@@ -1,0 +1,12 @@
+/*
+ * Declares a two-member enum whose values follow declaration order.
+ */
+namespace Lanrora.BaseClassLibrary {
+    public enum ProtectionMode {
+        /// <summary>
+        /// Value zero, so an unassigned field of this type defaults here.
+        /// </summary>
+        ProtectMemory,
+        ProtectData
+    }
+}
