@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Runtime.InteropServices;
 using Lanrora.Logger;
+using Lanrora.BaseClassLibrary.Cryptography;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 

@@ -32,6 +32,15 @@ namespace Lanrora.BaseClassLibrary
     }
 
     /// <summary>
+    /// Visibility state of the resource launcher window
+    /// </summary>
+    public enum WindowVisibilityState
+    {
+        Hidden,
+        Visible
+    }
+
+    /// <summary>
     /// Interface for IHostIndex control which shows files for each frame on host index
     /// Each frame is derived from the <see cref="Grid"/>
     /// </summary>

@@ -12,6 +12,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
+using ICtxAnalytics = Analytics.IGalretiaAnalytics;
+using CtxAnalyticsConst = Analytics.GalretiaAnalyticsConst;
 
 namespace Lanrora.BaseClassLibrary.SessionLaunchEvent
 {

@@ -9,6 +9,7 @@ namespace Lanrora.BaseClassLibrary.UserActivityMonitor
 {
     public class NativeWindowsHookHelper
     {
+        public delegate IntPtr HookDelegate(int Code, IntPtr wParam, IntPtr lParam);
 
         [DllImport("User32.dll")]
         public static extern IntPtr CallNextHookEx(IntPtr hHook, int nCode, IntPtr wParam, IntPtr lParam);
