@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Threading;
-using System.Threading.Tasks;
 using Lanrora.BaseClassLibrary.IO;
 using Xunit;
 
@@ -28,11 +27,12 @@ public class GateKeeperTests
     {
         string name = "lanrora-gate-" + Guid.NewGuid().ToString("N");
         var first = new GateKeeper(name);
-        var second = Task.Run(() => new GateKeeper(name).Dispose());
+        var second = new Thread(() => new GateKeeper(name).Dispose());
+        second.Start();
 
-        Assert.False(second.Wait(300));
+        Assert.False(second.Join(300));
         first.Dispose();
-        Assert.True(second.Wait(5000));
+        Assert.True(second.Join(5000));
     }
 }
 

@@ -93,7 +93,7 @@ public class HTTPFetchTests : IDisposable
     }
 
     [Fact]
-    public void ProxyCredentialsAreAskedForStoredAndFound()
+    public async Task ProxyCredentialsAreAskedForStoredAndFound()
     {
         Environment.SetEnvironmentVariable("CREDENTIAL_STORE", TestFiles.NewPath());
         try
@@ -109,7 +109,7 @@ public class HTTPFetchTests : IDisposable
             Environment.SetEnvironmentVariable("CREDUI_ANSWER", null);
             HTTPFetch.ProxyAuthManager.ProxyAuthenticationRequest("127.0.0.1");
             Assert.Equal(ProxyAuthState.Cancelled, ProxyAuthManager.proxyAuthState);
-            Assert.False(HTTPFetch.ProxyAuthManager.IsProxyAuthPromptRequired().Result);
+            Assert.False(await HTTPFetch.ProxyAuthManager.IsProxyAuthPromptRequired());
             Assert.Empty(HTTPFetch.CredentialManager.Find("elsewhere"));
         }
         finally
