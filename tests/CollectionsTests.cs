@@ -48,6 +48,7 @@ public class IEnumerableExTests
         Assert.Equal(new[] { 1, 3 }, numbers.Except(2));
         Assert.Equal(new[] { 1, 3 }, numbers.ExceptWhere(n => n % 2 == 0));
         Assert.Equal(new[] { 1, 2, 3 }, numbers.Distinct((a, b) => a == b));
+        Assert.Equal(new[] { "a", "b" }, new[] { "a", "A", "b" }.Distinct((a, b) => string.Equals(a, b, StringComparison.OrdinalIgnoreCase)));
         Assert.True(numbers.ContainsAny(new[] { 9, 3 }));
         Assert.False(numbers.ContainsAny(new[] { 9 }));
         Assert.Equal("a/b", new[] { "a", "b" }.StringJoin("/"));

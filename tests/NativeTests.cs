@@ -23,6 +23,13 @@ public class BrandingHelperTests
         string installFolder = AppDomain.CurrentDomain.BaseDirectory;
         File.WriteAllLines(Path.Combine(installFolder, "Receiver", "Branding.txt"),
             new[] { "BrandName=Acme Workspace", "HelpURL=https://help.example/acme", "RebrandingType=1" });
+
+        // With no install folder recorded, a library under the current folder is not loaded.
+        string currentFolder = Environment.CurrentDirectory;
+        Environment.CurrentDirectory = installFolder;
+        Assert.Equal(Branding.STR_DEFAULT_BRAND_NAME, Branding.BrandName);
+        Environment.CurrentDirectory = currentFolder;
+
         using (var key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(InstallKey))
         {
             key.SetValue("InstallFolder", installFolder.TrimEnd('/') + "/");
@@ -172,7 +179,11 @@ public class UserActivityMonitorTests
         keybd_event(0x41, 0x1E, 0, UIntPtr.Zero);
 
         Assert.True(called.Wait(7000));
+        called.Reset();
+        keybd_event(0x41, 0x1E, 0, UIntPtr.Zero);
         monitor.Stop();
+
+        Assert.False(called.Wait(6000));
     }
 
     [Fact]

@@ -56,6 +56,7 @@ public class HTTPFetchTests : IDisposable
     public async Task FetchSendsTheRequestAndAnswersStatusBodyAndHeaders()
     {
         var text = await Fetch("{'url':'" + server.Url + "echo','method':'POST','body':'hello','headers':{'Content-Type':'text/plain; charset=utf-8','X-Test':'1'}}");
+        var lowerCase = await Fetch("{'url':'" + server.Url + "echo','method':'PUT','body':'hi','headers':{'content-type':'text/plain'}}");
         var binary = await Fetch("{'url':'" + server.Url + "binary','method':'GET','id':'7'}");
 
         Assert.Equal(200, text["statusCode"]);
@@ -64,6 +65,7 @@ public class HTTPFetchTests : IDisposable
         Assert.StartsWith("ObrotroReceiver/24.1.0 (", headers["X-User-Agent"]);
         Assert.EndsWith(" SelfService/24.1.0 (Release) X1Class CWACapable", headers["X-User-Agent"]);
         Assert.Equal("text/plain; charset=utf-8", headers["Content-Type"]);
+        Assert.Equal("PUT hi", lowerCase["body"]);
         Assert.Equal("AAEC/w==", binary["body"]);
     }
 

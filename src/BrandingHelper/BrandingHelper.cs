@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Runtime.InteropServices;
 using System.Security;
 using System.Text;
@@ -24,6 +25,7 @@ namespace BrandingHelper
         public const string BrandingLibraray = "\\ObrotroBrandingHelper.dll";
 
         private static string	_strBrandName = string.Empty;
+        private static int	_iBrandNameModule = 0;
 		private static string	_strHelpURL = string.Empty;
 		
 		//For native calls
@@ -99,7 +101,8 @@ namespace BrandingHelper
                 if (path == "")
                 {
                     string LibraryPath = GetInstallPath() + Receiver + BrandingLibraray;
-                    this._hObrotroBrandHelper = LoadLibrary(LibraryPath);
+                    if (Path.IsPathRooted(LibraryPath))
+                        this._hObrotroBrandHelper = LoadLibrary(LibraryPath);
                 }
                 else {
                     this._hObrotroBrandHelper = LoadLibrary(path + BrandingLibraray);
@@ -153,10 +156,12 @@ namespace BrandingHelper
 		{
 			try
 			{
-				if( string.IsNullOrEmpty(_strBrandName) == false )
+				if( string.IsNullOrEmpty(_strBrandName) == false && _iBrandNameModule == BrandingModule )
 				{
 					return _strBrandName;
 				}
+				_iBrandNameModule = BrandingModule;
+				_strBrandName = string.Empty;
 
 				if(this._PtrGetBrandNameHandler != null)
 				{				

@@ -130,7 +130,7 @@ namespace Shared
 
         public (double, int) CalculateIdleTimeAndUrlsWithHighIdleTime()
         {
-            var sortedValues = _timeTakenToNavigateUrls.Values.ToList();
+            var sortedValues = _timeTakenToNavigateUrls.Values.OrderBy(v => v.Item1).ToList();
             Double estimatedIdleTime = 0.0;
             int numberOfUrlsWithHighIdleTime = 0;
             for (int i = 1; i < sortedValues.Count; i++)

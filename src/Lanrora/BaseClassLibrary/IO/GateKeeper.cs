@@ -31,7 +31,14 @@ namespace Lanrora.BaseClassLibrary.IO
 
         ~GateKeeper()
         {
-            mutex.ReleaseMutex();
+            try
+            {
+                mutex.ReleaseMutex();
+            }
+            catch (ApplicationException)
+            {
+                // Only the owning thread can release the mutex; it is abandoned when that thread ends.
+            }
             mutex.Dispose();
         }
 

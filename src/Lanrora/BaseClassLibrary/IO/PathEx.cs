@@ -83,7 +83,7 @@ namespace Lanrora.BaseClassLibrary.IO
             DirectoryInfo dInfo = new DirectoryInfo(fullPath);
             System.Security.AccessControl.DirectorySecurity dSecurity = dInfo.GetAccessControl();
             dSecurity.AddAccessRule(new System.Security.AccessControl.FileSystemAccessRule(
-                                        new SecurityIdentifier(WellKnownSidType.WorldSid, null),
+                                        WindowsIdentity.GetCurrent().User,
                                         System.Security.AccessControl.FileSystemRights.FullControl,
                                             // InheritanceFlags
                                             System.Security.AccessControl.InheritanceFlags.ContainerInherit |

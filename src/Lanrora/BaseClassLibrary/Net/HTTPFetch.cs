@@ -62,7 +62,7 @@ namespace Lanrora.BaseClassLibrary.Net
             if (headerObject == null || !typeof(Dictionary<string, object>).IsAssignableFrom(headerObject.GetType()))
                 return new Dictionary<string, object>();
 
-            return (Dictionary<string, object>)headerObject;
+            return new Dictionary<string, object>((Dictionary<string, object>)headerObject, StringComparer.OrdinalIgnoreCase);
         }
 
         /* Parses the response to get headers */
@@ -98,7 +98,7 @@ namespace Lanrora.BaseClassLibrary.Net
             {
                 try
                 {
-                    if (!string.Equals(header.Key, "Content-Type"))
+                    if (!string.Equals(header.Key, "Content-Type", StringComparison.OrdinalIgnoreCase))
                         requestHeaders.Add(header.Key, header.Value.ToString());
                 }
                 catch (FormatException) { } // Continues to the next item if specific exception of invalid header format occurs
@@ -176,15 +176,15 @@ namespace Lanrora.BaseClassLibrary.Net
                     if (body != null && requestHeaders.TryGetValue("Content-Type", out object contentType) && !string.IsNullOrWhiteSpace(body.ToString()))
                     {
                         MediaTypeHeaderValue.TryParse(contentType.ToString(), out MediaTypeHeaderValue mediaTypeHeader);
-                        Encoding codePage = (mediaTypeHeader.CharSet != null) ? System.Text.Encoding.GetEncoding(mediaTypeHeader.CharSet) : null;
-                        requestMessage.Content = new StringContent(body.ToString(), codePage, mediaTypeHeader.MediaType);
+                        Encoding codePage = (mediaTypeHeader?.CharSet != null) ? System.Text.Encoding.GetEncoding(mediaTypeHeader.CharSet) : null;
+                        requestMessage.Content = new StringContent(body.ToString(), codePage, mediaTypeHeader?.MediaType);
                     }
                 }
 
                 try
                 {
                     // Body contains response including Status Code and Headers upon success
-                    Response = await httpClient.SendAsync(requestMessage);
+                    Response = await httpClient.SendAsync(CloneRequestMessage(requestMessage));
                 }
                 catch (Exception ex)
                 {
@@ -227,11 +227,14 @@ namespace Lanrora.BaseClassLibrary.Net
                             }
                         }
 
-                        // Retry with cached credentials
-                        CleanUpHttpClient();
-                        InstantiateHttpClient(GetCredentials(hostUri));
-                        var retryRequestMessage = CloneRequestMessage(requestMessage);
-                        Response = await httpClient.SendAsync(retryRequestMessage);
+                        // Retry with cached credentials, unless the stored credentials already succeeded
+                        if (Response == null)
+                        {
+                            CleanUpHttpClient();
+                            InstantiateHttpClient(GetCredentials(hostUri));
+                            var retryRequestMessage = CloneRequestMessage(requestMessage);
+                            Response = await httpClient.SendAsync(retryRequestMessage);
+                        }
                     }
                     else if (IsHttpFetchSendFailure(ex))
                     {
@@ -295,9 +298,18 @@ namespace Lanrora.BaseClassLibrary.Net
         {
             var clone = new HttpRequestMessage(requestMessage.Method, requestMessage.RequestUri)
             {
-                Content = requestMessage.Content,
                 Version = requestMessage.Version
             };
+
+            // A send disposes the content it sent, so every clone carries a copy of its own
+            if (requestMessage.Content != null)
+            {
+                clone.Content = new ByteArrayContent(requestMessage.Content.ReadAsByteArrayAsync().Result);
+                foreach (var header in requestMessage.Content.Headers)
+                {
+                    clone.Content.Headers.TryAddWithoutValidation(header.Key, header.Value);
+                }
+            }
 
             foreach (var property in requestMessage.Properties)
             {

@@ -1,7 +1,7 @@
 /*
  * Polls for user activity every five seconds and calls the supplied handler at most once per
  * interval when keyboard or mouse input was seen on the thread that called Start. Input events
- * only set a flag; the timer handler reports the flag and clears it. Nothing is hooked unless the
+ * only set a flag; the timer handler clears the flag and reports it. Nothing is hooked unless the
  * constructor's enabled flag is true.
  */
 using System;
@@ -55,8 +55,8 @@ namespace Lanrora.BaseClassLibrary.UserActivityMonitor
             // and the next window starts clear.
             if (userActivityDetected)
             {
-                onActivity?.Invoke(this, e);
                 userActivityDetected = false;
+                onActivity?.Invoke(this, e);
             }
         }
 
@@ -70,6 +70,7 @@ namespace Lanrora.BaseClassLibrary.UserActivityMonitor
                 }
                 keyboard?.Dispose();
                 mouse?.Dispose();
+                activityMonitorTimer.Enabled = false;
             }
         }
     }

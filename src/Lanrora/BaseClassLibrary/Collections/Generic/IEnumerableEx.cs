@@ -21,10 +21,10 @@ namespace Lanrora.BaseClassLibrary.Collections.Generic
                 return comparer(x, y);
             }
 
-            // Returns a hash code for the specified object.
+            // Returns one hash code for every object, as the comparer alone tells which are equal.
             public int GetHashCode(T obj)
             {
-                return (obj != null) ? obj.GetHashCode() : 0;
+                return 0;
             }
         }
 
