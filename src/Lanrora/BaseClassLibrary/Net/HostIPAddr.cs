@@ -32,24 +32,24 @@ namespace Lanrora.BaseClassLibrary.Net
                 var moc = net.GetInstances();
                 // uint.MaxValue marks "no adapter found"; a failure in GetBestAdapter returns the
                 // empty string before any adapter is examined.
-                var strMac = uint.MaxValue;
+                var adapterIndex = uint.MaxValue;
 
                 try
                 {
-                    strMac = HostIPAddr.GetBestAdapter(storeUrl);
+                    adapterIndex = HostIPAddr.GetBestAdapter(storeUrl);
                 }
                 catch (Exception)
                 {
                     return ipAddress;
                 }
 
-                if (strMac < uint.MaxValue)
+                if (adapterIndex < uint.MaxValue)
                 {
                     foreach (ManagementBaseObject mo in moc)
                     {
                         // IPEnabled is tested first and && stops there, so the IPAddress of a
                         // disabled adapter is never read or cast.
-                        if ((bool)mo["IPEnabled"] && strMac == (uint)mo["InterfaceIndex"])
+                        if ((bool)mo["IPEnabled"] && adapterIndex == (uint)mo["InterfaceIndex"])
                         {
                             foreach (var ipAddr in (string[])(mo["IPAddress"]))
                             {
