@@ -206,8 +206,7 @@ namespace Lanrora.BaseClassLibrary.Net
 
                                 CleanUpHttpClient();
                                 InstantiateHttpClient(credentials);
-                                var requestMessageWithCredentials = CloneRequestMessage(requestMessage);
-                                Response = await httpClient.SendAsync(requestMessageWithCredentials);
+                                Response = await httpClient.SendAsync(CloneRequestMessage(requestMessage));
 
                                 // Success with stored credentials
                                 ProxyAuthManager.SetProxyAuthState(ProxyAuthState.Unlocked);
@@ -232,8 +231,7 @@ namespace Lanrora.BaseClassLibrary.Net
                         {
                             CleanUpHttpClient();
                             InstantiateHttpClient(GetCredentials(hostUri));
-                            var retryRequestMessage = CloneRequestMessage(requestMessage);
-                            Response = await httpClient.SendAsync(retryRequestMessage);
+                            Response = await httpClient.SendAsync(CloneRequestMessage(requestMessage));
                         }
                     }
                     else if (IsHttpFetchSendFailure(ex))
@@ -243,7 +241,7 @@ namespace Lanrora.BaseClassLibrary.Net
 
                         return new Dictionary<string, object>
                         {
-                            { "errorCode", 1001 },
+                            { "errorCode", HTTPFetchConstants.HTTPFetchSendFailure },
                             { "errorDescription", ex.Message }
                         };
                     }
@@ -278,7 +276,7 @@ namespace Lanrora.BaseClassLibrary.Net
 
                 return new Dictionary<string, object>
                 {
-                    { "errorCode", 1000 },
+                    { "errorCode", HTTPFetchConstants.HTTPFetchExceptionCode },
                     { "errorDescription", e.Message }
                 };
             }
