@@ -1,6 +1,3 @@
-/*
- * Declares a two-member enum whose values follow declaration order.
- */
 namespace Lanrora.BaseClassLibrary {
     public enum ProtectionMode {
         /// <summary>
